@@ -998,7 +998,7 @@ public class CGameMode : CModeObject
 	}
 	
 	// interface
-	public virtual void Init()
+	public override void Init()
 	{
 		isGameOver = false;
 		effectManager = CEffectManager.GetInstance();
@@ -1037,7 +1037,7 @@ public class CGameMode : CModeObject
 		lessTimeFlag = 5;
 	}
 	
-	public virtual void Close()
+	public override void Close()
 	{
 		for( int i = 0; i < blockSizeX; i ++ )
 		{
@@ -1053,7 +1053,7 @@ public class CGameMode : CModeObject
 		
 	}
 	
-	public virtual void Pause( bool isPause )
+	public override void Pause( bool isPause )
 	{
 		CCommon.isPaused = isPause; 
 		Debug.Log ( "pause " + CCommon.isPaused );

@@ -2,10 +2,10 @@ using UnityEngine;
 
 public enum enumSound
 {
-	Touch,
-	MissTouch,
-	ComboTouch,
-	Lesstime,
+	touch,
+	touchMiss,
+	touchCombo,
+	lessTime,
 };
 
 public class CSoundManager : MonoBehaviour {

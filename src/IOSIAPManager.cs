@@ -32,7 +32,7 @@ public class IOSIAPManager{
 		IOSInAppPurchaseManager.instance.buyProduct(productId);
 	}
 	
-	private static void UnlockProducts(string productIdentifier) {
+	public static void UnlockProducts(string productIdentifier) {
 		if(productIdentifier.CompareTo("items") ==0) {
 			CCommon.itemClearBlockQty += 5;
 			CCommon.itemRainbowStarQty += 5;
