@@ -88,7 +88,7 @@ static class Game
 
 	public static void Tap(int i, int j)
 	{
-		Do(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", i * 0.71f - 2.13f, 2.695f - j * 0.71f), "wait 1");
+		Do(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", i * 0.71f - 2.13f, 2.695f - j * 0.71f));
 	}
 
 	public static int Live(string name)
