@@ -1,6 +1,7 @@
 // Plays Unity's part for the game's scripts: builds the scene that Unity's scene file would hold,
 // runs the frames and takes the typed commands of the README from standard input.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -10,6 +11,11 @@ public static class Program
 {
 	const float frame = 1.0f / 60.0f;
 	const float cell = 0.71f;
+	// The buttons that the screens disable, by their handlers: a disabled one takes no click.
+	static readonly Dictionary<string, string> buttons = new Dictionary<string, string> {
+		["OnPlayBonusBtn"] = "playBonusItemBtn", ["OnViewAdBtn"] = "viewAdBtn", ["OnContinueBtn"] = "continueBtn",
+		["OnItemRainbowStarBtn"] = "itemRainbowStarBtn", ["OnItemUpBlockBtn"] = "itemUpBlockBtn", ["OnItemClearBlockBtn"] = "itemClearBlockBtn",
+	};
 
 	public static void Main()
 	{
@@ -128,7 +134,9 @@ public static class Program
 			Engine.Step(frame);
 			break;
 		case "press":
-			if(!Engine.Broadcast(word[1])) Console.WriteLine("No button has " + word[1]);
+			GameObject button = GameObject.Find(buttons.GetValueOrDefault(word[1], ""));
+			if(button != null && !button.GetComponent<UIButton>().isEnabled) Console.WriteLine(word[1] + ": the button is disabled");
+			else if(!Engine.Broadcast(word[1])) Console.WriteLine("No button has " + word[1]);
 			Engine.Step(frame);
 			break;
 		case "key":
