@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine), which can't be had here: only the members the game's
 // scripts, the example host and the tests call. Engine.Step runs one frame the way Unity's player loop
-// would: Start, Update, due Invokes, coroutines, then the Destroys that are due.
+// would: Start, Update, due Invokes, coroutines, the plugins' callbacks, then the Destroys that are due.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -387,7 +387,7 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static RuntimePlatform platform = RuntimePlatform.WindowsEditor;
+		public static RuntimePlatform platform = RuntimePlatform.Android;
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		public static int targetFrameRate;
 		public static bool isQuit;
