@@ -174,10 +174,10 @@ public static class Program
 			Vector3 p = obj.transform.position;
 			line += string.Format(CultureInfo.InvariantCulture, " at {0:0.00} {1:0.00}", p.x, p.y);
 		}
-		if(obj.GetComponent<UILabel>() != null) line += " \"" + obj.GetComponent<UILabel>().text?.Replace("\n", " ") + "\"";
-		if(obj.GetComponent<UISlider>() != null) line += string.Format(CultureInfo.InvariantCulture, " value {0:0.00}", obj.GetComponent<UISlider>().value);
-		if(obj.GetComponent<UIButton>() != null) line += obj.GetComponent<UIButton>().isEnabled ? " enabled" : " disabled";
-		if(obj.GetComponent<UITweener>() != null) line += string.Format(CultureInfo.InvariantCulture, " tween {0:0.00}", obj.GetComponent<UITweener>().factor);
+		if(obj.GetComponent<UILabel>() is UILabel label) line += " \"" + label.text?.Replace("\n", " ") + "\"";
+		if(obj.GetComponent<UISlider>() is UISlider slider) line += string.Format(CultureInfo.InvariantCulture, " value {0:0.00}", slider.value);
+		if(obj.GetComponent<UIButton>() is UIButton button) line += button.isEnabled ? " enabled" : " disabled";
+		if(obj.GetComponent<UITweener>() is UITweener tween) line += string.Format(CultureInfo.InvariantCulture, " tween {0:0.00}", tween.factor);
 		Console.WriteLine(line);
 		foreach(Transform child in obj.transform) {
 			if(child.gameObject.activeSelf) Show(child.gameObject, indent + "  ");
