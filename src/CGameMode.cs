@@ -1031,7 +1031,7 @@ public class CGameMode : CModeObject
 		CCommon.isFeverMode = false;
 		CCommon.feverTime = 0.0f;
 		feverCnt = 0;
-		GameObject gameUIObj = GameObject.Find ( "GameUI(Clone)" );
+		GameObject gameUIObj = uiManager.UiObject;
 		// gameUI stays from the previous round if the UI object is not found.
 		if ( gameUIObj ) gameUI = gameUIObj.GetComponent <CGameUI>();
 		lessTimeFlag = 5;

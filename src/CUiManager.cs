@@ -6,7 +6,7 @@ public class CUiManager : MonoBehaviour {
 	public GameObject GameUI;
 	public GameObject ResultUI;
 	public GameObject CiUI;
-	private GameObject UiObject;
+	public GameObject UiObject;
 
 	// Use this for initialization
 	void Start () {

@@ -69,5 +69,8 @@ public class StartTests
 		Assert.Equal(0, CCommon.curScore);
 		Assert.True(old.All(b => b == null) && oldUI == null);
 		Assert.Equal(70, Engine.objects.Count(o => o.name.StartsWith("block_") && o.activeInHierarchy));
+		Game.Do("wait 5");
+		Assert.Equal("57", Game.Label("time"));
+		Assert.Equal(0.95f, GameObject.Find("timeGauge").GetComponent<UISlider>().value, 2);
 	}
 }
