@@ -134,9 +134,11 @@ public static class Program
 			Engine.Step(frame);
 			break;
 		case "press":
-			GameObject button = GameObject.Find(buttons.GetValueOrDefault(word[1], ""));
-			if(button != null && !button.GetComponent<UIButton>().isEnabled) Console.WriteLine(word[1] + ": the button is disabled");
-			else if(!Engine.Broadcast(word[1])) Console.WriteLine("No button has " + word[1]);
+			Engine.click = () => {
+				GameObject button = GameObject.Find(buttons.GetValueOrDefault(word[1], ""));
+				if(button != null && !button.GetComponent<UIButton>().isEnabled) Console.WriteLine(word[1] + ": the button is disabled");
+				else if(!Engine.Broadcast(word[1])) Console.WriteLine("No button has " + word[1]);
+			};
 			Engine.Step(frame);
 			break;
 		case "key":

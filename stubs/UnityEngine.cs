@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine), which can't be had here: only the members the game's
 // scripts, the example host and the tests call. Engine.Step runs one frame the way Unity's player loop
-// would: Start, Update, due Invokes, coroutines, the plugins' callbacks, then the Destroys that are due.
+// would: Start, the host's click, Update, due Invokes, coroutines, the plugins' callbacks, then the Destroys that are due.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,6 +20,8 @@ namespace UnityEngine
 		static List<IEnumerator> coroutines = new List<IEnumerator>();
 		static List<Action> later = new List<Action>();
 		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+		// The host's click: handled in the next frame after its Starts, as NGUI's camera does in its Update.
+		public static Action click;
 
 		public static void Step(float dt)
 		{
@@ -29,6 +31,8 @@ namespace UnityEngine
 				b.started = true;
 				Call(b, "Start");
 			}
+			click?.Invoke();
+			click = null;
 			foreach(Behaviour b in live.Where(b => b.started && Runs(b))) Call(b, "Update");
 			foreach(Timer t in Due(invokes)) Call((Behaviour)t.target, t.method);
 			foreach(IEnumerator e in coroutines.ToList()) {

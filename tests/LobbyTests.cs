@@ -186,7 +186,7 @@ public class LobbyTests
 		Game.Do("wait 66.5");
 
 		Game.Start(keepPrefs: true);
-		Game.Do("press OnNextBtn", "press OnStartBtn");
+		Game.Do("press OnNextBtn", "press OnStartBtn", "wait 0.1");
 		Assert.Equal(("X4", 1, 300, 1), (Game.Label("itemUpBlockQty"), CCommon.playCnt, CCommon.highScore, Game.Live("recordBtnOn")));
 		Assert.False(Game.Enabled("viewAdBtn"));
 	}

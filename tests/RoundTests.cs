@@ -229,13 +229,13 @@ public class RoundTests
 		CCommon.highScore = 500;
 		Game.Round();
 		CCommon.curScore = 777;
-		Game.Do("wait 64");
+		for(int frame = 0; frame < 4000 && Game.Live("ResultUI(Clone)") == 0; frame++) Game.Do("wait 0.017");
+		Game.Do("press OnContinueBtn");
+		Assert.Equal(1, Game.Live("ResultUI(Clone)"));
 		Assert.Equal(("777", "777", 1), (Game.Label("curScore"), Game.Label("highScore"), CCommon.playCnt));
 		Assert.Contains("highScore=777", File.ReadAllText(PlayerPrefs.path));
 		Assert.False(Game.Enabled("continueBtn"));
-		Game.Do("press OnContinueBtn");
-		Assert.Equal(1, Game.Live("ResultUI(Clone)"));
-		Game.Do("wait 1");
+		Game.Do("wait 1.1");
 		Assert.True(Game.Enabled("continueBtn"));
 		Game.Do("press OnContinueBtn");
 		Assert.Equal(1, Game.Live("ReadyUI(Clone)"));
