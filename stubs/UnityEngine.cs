@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine), which can't be had here: only the members the game's
 // scripts, the example host and the tests call. Engine.Step runs one frame the way Unity's player loop
-// would: Start, the host's click, Update, due Invokes, coroutines, the plugins' callbacks, then the Destroys that are due.
+// would: Start, the host's click, Update, due Invokes, coroutines, the plugins' callbacks, then the
+// Destroys that are due.
 using System;
 using System.Collections;
 using System.Collections.Generic;

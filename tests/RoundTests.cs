@@ -229,7 +229,7 @@ public class RoundTests
 		CCommon.highScore = 500;
 		Game.Round();
 		CCommon.curScore = 777;
-		for(int frame = 0; frame < 4000 && Game.Live("ResultUI(Clone)") == 0; frame++) Game.Do("wait 0.017");
+		for(int frame = 0; frame < 4000 && Game.Live("ResultUI(Clone)") == 0; frame++) Engine.Step(1.0f / 60.0f);
 		Game.Do("press OnContinueBtn");
 		Assert.Equal(1, Game.Live("ResultUI(Clone)"));
 		Assert.Equal(("777", "777", 1), (Game.Label("curScore"), Game.Label("highScore"), CCommon.playCnt));

@@ -30,7 +30,7 @@ public class StartTests
 	public void ReadmeLinesPrintSplashTitleLobbyAndBoard()
 	{
 		Game.Start();
-		Game.Do("show", "wait 4", "show", "press OnStartBtn", "show", "press OnStartBtn", "wait 3", "show");
+		Game.Do("show", "wait 4", "show", "press OnStartBtn", "wait 0.1", "show", "press OnStartBtn", "wait 3", "show");
 		string[] shows = Game.Log().Split("Main Camera");
 		Assert.Contains("CiUI(Clone)", shows[1]);
 		Assert.Contains("TitleUI(Clone)", shows[2]);
