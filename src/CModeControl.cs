@@ -110,6 +110,8 @@ public class CModeControl : MonoBehaviour {
 		yield return www;
 		
 		if (!string.IsNullOrEmpty(www.error)) {
+			Debug.Log(www.error);
+			CCommon.thumbnailTex = null; // the previous one is already destroyed
 		} else if (www.texture) {
 			CCommon.thumbnailTex = www.texture;
 		}

@@ -250,7 +250,13 @@ public class CReadyUI : MonoBehaviour {
 
 		ShowOptions showOption = new ShowOptions ();
 		showOption.pause = true;
-		showOption.resultCallback = HandleShowResult; 
+		showOption.resultCallback = (ShowResult result) => {
+			HandleShowResult(result);
+			// The 3-item popup opens only when the ad finished and the items were granted.
+			if(result == ShowResult.Finished) {
+				SetEnablePopItemGet( EnumPopType.PT_ITEM3, true);
+			}
+		};
 		Advertisement.Show(null, showOption);
 
 		// The cooldown starts as soon as the ad is requested, whatever the result. Items are
@@ -259,7 +265,6 @@ public class CReadyUI : MonoBehaviour {
 		// Stored as a string because PlayerPrefs has no setter for a long.
 		PlayerPrefs.SetString("adtime", CCommon.lastADViewTime.ToString());
 		PlayerPrefs.Save();
-		SetEnablePopItemGet( EnumPopType.PT_ITEM3, true);
 		
 		CCommon.Save();
 	}
