@@ -678,11 +678,11 @@ public class CGameMode : CModeObject
 				// DoCombo with combo 2 times 1.6 = 192, doubled in fever.
 				scoreAdd *= cnt;
 				float rate = 1.0f + 0.1f*(cnt-3);
-				scoreAdd = (int)((float)scoreAdd *rate );
+				scoreAdd = (int)(scoreAdd *rate );
 				
 				// DoCombo must run before the combo multiplier so this clear counts itself.
 				DoCombo();
-				scoreAdd = (int)((float)scoreAdd * (1.0f + 0.3f*CCommon.curCombo));
+				scoreAdd = (int)(scoreAdd * (1.0f + 0.3f*CCommon.curCombo));
 
 				if ( CCommon.isFeverMode == true )
 				{

@@ -49,8 +49,8 @@ public class CGameUI : MonoBehaviour {
 	{
 		if(CCommon.isPaused) {
 			pausePanel.SetActive(true);
-			if(((AudioSource)GetComponent<AudioSource>()).isPlaying) {
-				((AudioSource)GetComponent<AudioSource>()).Pause();
+			if(GetComponent<AudioSource>().isPlaying) {
+				GetComponent<AudioSource>().Pause();
 			}
 			CSoundManager sndMgr = CSoundManager.GetInstance();
 			sndMgr.PauseBGM(true);
@@ -119,7 +119,7 @@ public class CGameUI : MonoBehaviour {
 		if(timeUpMsg.activeSelf) {
 			return;
 		}
-		((AudioSource)gameObject.GetComponent<AudioSource>()).Stop();
+		gameObject.GetComponent<AudioSource>().Stop();
 		
 		GameObject obj = GameObject.Find("GameMode");
 		if(obj != null) {
@@ -186,9 +186,9 @@ public class CGameUI : MonoBehaviour {
 	{
 		Debug.Log("BGM SET :" + _flag);
 		if(_flag == true) {
-			((AudioSource)gameObject.GetComponent<AudioSource>()).Play();
+			gameObject.GetComponent<AudioSource>().Play();
 		} else {
-			((AudioSource)gameObject.GetComponent<AudioSource>()).Pause();
+			gameObject.GetComponent<AudioSource>().Pause();
 		}
 	}
 

@@ -68,7 +68,7 @@ public class CModeControl : MonoBehaviour {
 		}
 
 		//Init Mode Control
-		loadingObj = GameObject.Find("loading") as GameObject;
+		loadingObj = GameObject.Find("loading");
 		loadingObj.SetActive(false);
 		foreach(CModeData data in modeObject) {
 			data.gameObject.SetActive(false);

@@ -70,7 +70,7 @@ public class CReadyUI : MonoBehaviour {
 		// Elapsed time since the last ad, in whole minutes: ticks to milliseconds to seconds to
 		// minutes. The cooldown is 60 minutes, so 30 minutes elapsed gives a gauge of 0.5.
 		long minuteSec = ((DateTime.Now.Ticks - CCommon.lastADViewTime) / TimeSpan.TicksPerMillisecond / 1000) / 60;
-		if( minuteSec < (long)60.0f) {
+		if( minuteSec < 60) {
 			UpdateViewAdCoolTimeGauge( minuteSec / 60.0f);
 		} else {
 			UpdateViewAdCoolTimeGauge( 1.0f);
@@ -98,7 +98,7 @@ public class CReadyUI : MonoBehaviour {
 		if(_cnt >= 5) {
 			_cnt = 5;
 		}
-		playBonusGauge.value = (float)_cnt / 5.0f;
+		playBonusGauge.value = _cnt / 5.0f;
 		if(_cnt == 5) {
 			playBonusItemBtn.isEnabled = true;
 			playBonusItemBtnGlow.SetActive(true);
@@ -244,7 +244,7 @@ public class CReadyUI : MonoBehaviour {
 		// Same minute calculation as in Update. The handler returns before showing an ad while
 		// fewer than 60 minutes have passed.
 		long minuteSec = ((DateTime.Now.Ticks - CCommon.lastADViewTime) / TimeSpan.TicksPerMillisecond / 1000) / 60;
-		if( minuteSec < (long)60.0f) {
+		if( minuteSec < 60) {
 			return;
 		}
 

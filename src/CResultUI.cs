@@ -48,24 +48,24 @@ public class CResultUI : MonoBehaviour {
 	private void Leaderboard_Achieve() {
 		// Each threshold reached increments its achievement by 100. For example, a score of
 		// 450,000 reaches the first two thresholds. The score is submitted on every result.
-		float value = (float)CCommon.curScore / (float)200000;
+		float value = (float)CCommon.curScore / 200000;
 		if(value >= 1.0f) {
 			GooglePlayManager.instance.IncrementAchievementById( "YOUR_SCORE_ACHIEVEMENT_ID_1", 100); // Get 200,000 points
 
 		}
-		value = (float)CCommon.curScore / (float)400000;
+		value = (float)CCommon.curScore / 400000;
 		if(value >= 1.0f) {
 			GooglePlayManager.instance.IncrementAchievementById( "YOUR_SCORE_ACHIEVEMENT_ID_2",  100); // Get 400,000 points
 		}
-		value = (float)CCommon.curScore / (float)600000;
+		value = (float)CCommon.curScore / 600000;
 		if(value >= 1.0f) {
 			GooglePlayManager.instance.IncrementAchievementById( "YOUR_SCORE_ACHIEVEMENT_ID_3",  100); // Get 600,000 points
 		}
-		value = (float)CCommon.curScore / (float)800000;
+		value = (float)CCommon.curScore / 800000;
 		if(value >= 1.0f) {
 			GooglePlayManager.instance.IncrementAchievementById( "YOUR_SCORE_ACHIEVEMENT_ID_4", 100); // Get 800,000 points
 		}
-		value = (float)CCommon.curScore / (float)1000000;
+		value = (float)CCommon.curScore / 1000000;
 		if(value >= 1.0f) {
 			GooglePlayManager.instance.IncrementAchievementById( "YOUR_SCORE_ACHIEVEMENT_ID_5",  100); // Get 1,000,000 points
 		}
