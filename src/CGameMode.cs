@@ -989,11 +989,11 @@ public class CGameMode : CModeObject
 			// exactly once.
 			int i = (int)(gameTime*10) / 10;
 			
-			if ( i == 4 && lessTimeFlag == 5 ) { soundManager.Play( enumSound.lessTime, new Vector3(0.0f,0.0f,0.0f), 1.0f ); lessTimeFlag = 4; }
-			if ( i == 3 && lessTimeFlag == 4 ) { soundManager.Play( enumSound.lessTime, new Vector3(0.0f,0.0f,0.0f), 1.0f ); lessTimeFlag = 3; }
-			if ( i == 2 && lessTimeFlag == 3 ) { soundManager.Play( enumSound.lessTime, new Vector3(0.0f,0.0f,0.0f), 1.0f ); lessTimeFlag = 2; }
-			if ( i == 1 && lessTimeFlag == 2 ) { soundManager.Play( enumSound.lessTime, new Vector3(0.0f,0.0f,0.0f), 1.0f ); lessTimeFlag = 1; }
-			if ( i == 0 && lessTimeFlag == 1 ) { soundManager.Play( enumSound.lessTime, new Vector3(0.0f,0.0f,0.0f), 1.0f ); lessTimeFlag = 0; }		
+			if ( i == 4 && lessTimeFlag == 5 ) { soundManager.Play( enumSound.lessTime, Vector3.zero, 1.0f ); lessTimeFlag = 4; }
+			if ( i == 3 && lessTimeFlag == 4 ) { soundManager.Play( enumSound.lessTime, Vector3.zero, 1.0f ); lessTimeFlag = 3; }
+			if ( i == 2 && lessTimeFlag == 3 ) { soundManager.Play( enumSound.lessTime, Vector3.zero, 1.0f ); lessTimeFlag = 2; }
+			if ( i == 1 && lessTimeFlag == 2 ) { soundManager.Play( enumSound.lessTime, Vector3.zero, 1.0f ); lessTimeFlag = 1; }
+			if ( i == 0 && lessTimeFlag == 1 ) { soundManager.Play( enumSound.lessTime, Vector3.zero, 1.0f ); lessTimeFlag = 0; }		
 		}
 	}
 	

@@ -42,7 +42,7 @@ public class CUiManager : MonoBehaviour {
 		// scale so it renders at the camera's position and size.
 		GameObject uiCam = transform.FindChild("Camera").gameObject;
 		UiObject.transform.parent = uiCam.transform;
-		UiObject.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+		UiObject.transform.localPosition = Vector3.zero;
 		UiObject.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 	}
 }
