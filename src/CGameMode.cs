@@ -170,8 +170,7 @@ public class CGameMode : CModeObject
 			if ( CCommon.feverTime <= 0.0f )
 			{
 				CCommon.feverValue = 0;
-				CSoundManager so = CSoundManager.GetInstance();
-				so.StopBGM();
+				soundManager.StopBGM();
 				gameUI.PlayBgm(true);
 			}
 		}
@@ -197,8 +196,7 @@ public class CGameMode : CModeObject
 			CCommon.feverTime = 5.0f;
 			CCommon.feverValue = 100.0f;
 
-			CSoundManager so = CSoundManager.GetInstance();
-			so.PlayBGM ( "Sound/sndPrefab_FeverBGM" );
+			soundManager.PlayBGM ( "Sound/sndPrefab_FeverBGM" );
 			
 			effectManager.CreateEffect ( enumEffect.enterFever, Vector3.zero, null, 1.0f );
 			gameUI.PlayBgm ( false );

@@ -175,10 +175,9 @@ public class CReadyUI : MonoBehaviour {
 				btn.PlayForward();
 
 				// 사운드 재생
-				GameObject tmp= Instantiate(itemGetSnd) as GameObject;
 				// The sound object is created only when a popup opens and removes itself after 2
 				// seconds.
-				Destroy(tmp, 2.0f);
+				Destroy(Instantiate(itemGetSnd), 2.0f);
 			} else {
 				// Closing reverses the tweens without disabling them, so a closed popup can play
 				// forward again.

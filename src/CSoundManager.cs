@@ -30,8 +30,7 @@ public class CSoundManager : MonoBehaviour {
 
 	public void Play(enumSound snd, Vector3 pos, float lifeTime = 2.0f)
 	{
-		GameObject sndObj;
-		sndObj = (GameObject)Instantiate(res[(int)snd], pos, Quaternion.identity);
+		GameObject sndObj = (GameObject)Instantiate(res[(int)snd], pos, Quaternion.identity);
 		Destroy(sndObj, lifeTime);
 	}
 
