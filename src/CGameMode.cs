@@ -227,39 +227,39 @@ public class CGameMode : CModeObject
 	/// </summary>
 	void CheckBlock( int x, int y, int[,] checkB  )
 	{
-		int draw_x = 0, draw_y = 0;
+		int nextX = 0, nextY = 0;
 		int className = block[x,y];
 		for ( int i = 0; i < 4; i ++ )
 		{
 			switch ( i )
 			{
 				case 0:
-					draw_x = x+1;
-					draw_y = y;
+					nextX = x+1;
+					nextY = y;
 					break;
 				case 1:
-					draw_x = x-1;
-					draw_y = y;
+					nextX = x-1;
+					nextY = y;
 					break;
 				case 2:
-					draw_x = x;
-					draw_y = y+1;
+					nextX = x;
+					nextY = y+1;
 					break;
 				case 3:
-					draw_x = x;
-					draw_y = y-1;
+					nextX = x;
+					nextY = y-1;
 					break;
 			}
-			if ( draw_x < 0 ) continue;
-			if ( draw_x >= blockSizeX ) continue;
-			if ( draw_y < 0 ) continue;
-			if ( draw_y >= blockSizeY ) continue;
-			if ( checkB[draw_x,draw_y] == 1 ) continue;
-			if ( className != block[draw_x,draw_y] ) 
+			if ( nextX < 0 ) continue;
+			if ( nextX >= blockSizeX ) continue;
+			if ( nextY < 0 ) continue;
+			if ( nextY >= blockSizeY ) continue;
+			if ( checkB[nextX,nextY] == 1 ) continue;
+			if ( className != block[nextX,nextY] ) 
 				continue;
-			checkB[draw_x,draw_y] = 1;
+			checkB[nextX,nextY] = 1;
 
-			CheckBlock( draw_x, draw_y, checkB );
+			CheckBlock( nextX, nextY, checkB );
 		}
 	}
 	

@@ -69,9 +69,9 @@ public class CReadyUI : MonoBehaviour {
 
 		// Elapsed time since the last ad, in whole minutes: ticks to milliseconds to seconds to
 		// minutes. The cooldown is 60 minutes, so 30 minutes elapsed gives a gauge of 0.5.
-		long minuteSec = ((DateTime.Now.Ticks - CCommon.lastADViewTime) / TimeSpan.TicksPerMillisecond / 1000) / 60;
-		if( minuteSec < 60) {
-			UpdateViewAdCoolTimeGauge( minuteSec / 60.0f);
+		long elapsedMinutes = ((DateTime.Now.Ticks - CCommon.lastADViewTime) / TimeSpan.TicksPerMillisecond / 1000) / 60;
+		if( elapsedMinutes < 60) {
+			UpdateViewAdCoolTimeGauge( elapsedMinutes / 60.0f);
 		} else {
 			UpdateViewAdCoolTimeGauge( 1.0f);
 		}
@@ -242,8 +242,8 @@ public class CReadyUI : MonoBehaviour {
 
 		// Same minute calculation as in Update. The handler returns before showing an ad while
 		// fewer than 60 minutes have passed.
-		long minuteSec = ((DateTime.Now.Ticks - CCommon.lastADViewTime) / TimeSpan.TicksPerMillisecond / 1000) / 60;
-		if( minuteSec < 60) {
+		long elapsedMinutes = ((DateTime.Now.Ticks - CCommon.lastADViewTime) / TimeSpan.TicksPerMillisecond / 1000) / 60;
+		if( elapsedMinutes < 60) {
 			return;
 		}
 
